@@ -133,6 +133,7 @@ namespace MatrixUpdate
         //INI file save
         public const string INI_IP_Section = "IP-Config";
         public const string INI_KEY_IP = "DeviceIP";
+        public const int DEVICE_PORT = 6000;
 
         public const string INI_NAME_Section = "App-Name";
         public const string INI_NAME = "name";

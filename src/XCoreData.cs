@@ -1,5 +1,7 @@
 using System;
 
+using CommLibrary;
+
 namespace MatrixUpdate
 {
     /// <summary>
@@ -21,6 +23,26 @@ namespace MatrixUpdate
             if (coreData == null)
             {
                 coreData = new XCoreData();
+                IoSocketProces.ioProc.FrameRecv += coreData.recvFrame;
+            }
+        }
+
+        /// <summary>
+        /// a unit's frame: a DSP read segment goes into m_dspRead, and the read window is told
+        /// </summary>
+        private void recvFrame(Byte[] frame)
+        {
+            if (frame[9] * 256 + frame[10] == FinalConst.CMD_Read_DSPCode)
+            {
+                int index = frame[11] * 256 + frame[12];
+                int segLen = frame.Length - FinalConst.DSP_Header_index_begin - 2;
+                Array.Copy(frame, FinalConst.DSP_Header_index_begin, m_dspRead, index * FinalConst.MAX_DSP_Read_OneSeg, segLen);
+
+                CMDSender.sendMsgWithoutData(FinalConst.DspReadFormClass, FinalConst.USER_MSG_DSP_FirmwareRead, FinalConst.MSG_DSP_Reading, index);
+                if (index == FinalConst.MAX_DSP_Package - 1)
+                {
+                    CMDSender.sendMsgWithoutData(FinalConst.DspReadFormClass, FinalConst.USER_MSG_DSP_FirmwareRead, FinalConst.MSG_DSP_ReadFinish, index);
+                }
             }
         }
 
