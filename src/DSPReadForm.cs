@@ -63,8 +63,6 @@ namespace MatrixUpdate
                         {
                             pbar.Value = FinalConst.MAX_DSP_Package;
                             rdspLb.Content = "100%";
-                            // The read button is enabled again only when the user answers Yes;
-                            // answering No leaves it disabled.
                             popupDialogForChoose();
                         }
 
@@ -90,8 +88,8 @@ namespace MatrixUpdate
                     String fileName = saveDlg.FileName;
                     IOBinaryOperation.writeBinaryToFile(fileName, XCoreData.m_dspRead);
                 }
-                readDSPBtn.IsEnabled = true;
             }
+            readDSPBtn.IsEnabled = true;
         }
 
         public void updateDeviceInfo(CDeviceInfo dev)
@@ -161,6 +159,7 @@ namespace MatrixUpdate
             // Setting DialogResult only works when the window was opened with ShowDialog;
             // otherwise it throws.
             this.DialogResult = true;
+            m_MsgRecver.WndProc -= WindowMsg_recevierWndProc;
         }
 
     }

@@ -12,7 +12,7 @@ namespace MatrixUpdate
         public static XCoreData coreData;
 
         public static Byte[] m_meoryRead = new byte[FinalConst.Memory_Max_Package * FinalConst.Meory_Per_Packeg_len];
-        public static Byte[] m_dspRead;
+        public static Byte[] m_dspRead = new byte[0];   //empty until a read, so a save before one writes an empty file
 
         //every unit is addressed until one is chosen
         public int APP_ID = FinalConst.SCAN_ALL_APID;
