@@ -121,7 +121,7 @@ namespace MatrixUpdate
             {
                 // Prepares the shared read buffer before the request goes out, so incoming
                 // segments have somewhere to land.
-                XCoreData.coreData.cxhDSP_readData();
+                XCoreData.coreData.clearDSP_readData();
 
                 CMDSender.sendCMD_DSP_FirmwareRead(XCoreData.coreData.APP_ID, XCoreData.coreData.Device_ID);
                 rdspBtn.IsEnabled = false;

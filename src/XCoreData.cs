@@ -49,7 +49,7 @@ namespace MatrixUpdate
         /// <summary>
         /// a clean buffer for every read
         /// </summary>
-        public void cxhDSP_readData()
+        public void clearDSP_readData()
         {
             m_dspRead = new byte[FinalConst.MAX_DSP_Package * FinalConst.MAX_DSP_Read_OneSeg];
         }

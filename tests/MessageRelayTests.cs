@@ -80,7 +80,7 @@ namespace MatrixUpdate.Tests
                 NetworkStream stream = unit.AcceptTcpClient().GetStream();
 
                 XCoreData.shareData();
-                XCoreData.coreData.cxhDSP_readData();
+                XCoreData.coreData.clearDSP_readData();
                 CMDSender.sendCMD_DSP_FirmwareRead(XCoreData.coreData.APP_ID, XCoreData.coreData.Device_ID);
 
                 // the unit answers with 256 + 256 + 88 bytes, the stream cut in the middle of a frame
