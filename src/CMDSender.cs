@@ -46,7 +46,7 @@ namespace MatrixUpdate
             System.Threading.Thread.Sleep(3000);
             Debug.WriteLine("EnterReady delay end");
 
-            int headerlen = 13 + 4;
+            int headerlen = FinalConst.MIN_LEN_PACK + 4;
 
             LCommand cmdPacket = new LCommand(headerlen, FinalConst.CMD_MCU_READY_PROGRAM);
             cmdPacket.ID_Machine = appID;
@@ -114,7 +114,7 @@ namespace MatrixUpdate
         /// <param name="totalSeg"></param>
         public static void sendCMD_DSP_GotoRest(int appID, int deviceID, int totalSeg)
         {
-            int headerlen = 13 + 2;
+            int headerlen = FinalConst.MIN_LEN_PACK + 2;
 
             LCommand cmdPacket = new LCommand(headerlen, FinalConst.CMD_DSP_EnterUpdateBegin);
             cmdPacket.ID_Machine = appID;
@@ -189,7 +189,7 @@ namespace MatrixUpdate
         /// <param name="deviceID"></param>
         public static void sendCMD_DSP_FirmwareRead(int appID, int deviceID)
         {
-            int headerlen = 13 + 2;
+            int headerlen = FinalConst.MIN_LEN_PACK + 2;
 
             LCommand cmdPacket = new LCommand(headerlen, FinalConst.CMD_Read_DSPCode);
             cmdPacket.ID_Machine = appID;
@@ -211,7 +211,7 @@ namespace MatrixUpdate
 
         public static void readExportAllMemory_toFile(int appID, int deviceID)
         {
-            int headerlen = 13;
+            int headerlen = FinalConst.MIN_LEN_PACK;
 
             LCommand cmdPacket = new LCommand(headerlen, FinalConst.CMD_MemoryExport);
             cmdPacket.ID_Machine = appID;

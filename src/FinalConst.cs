@@ -28,11 +28,11 @@ namespace MatrixUpdate
         /// MCU program packet length, 1041 bytes: 1024 firmware bytes plus 17 bytes of header and
         /// index framing.
         /// </summary>
-        public const int Firmware_MCU_TransLen = 1024+17;
+        public const int Firmware_MCU_TransLen = Firmware_Max_len+17;
         /// <summary>
         /// DSP program packet length, 1039 bytes: 1024 firmware bytes plus 15 bytes of framing.
         /// </summary>
-        public const int Firmware_DSP_TransLen = 1024+15;
+        public const int Firmware_DSP_TransLen = Firmware_Max_len+15;
         /// <summary>
         /// A static field and not a const, so it can change at run time; the DSP read request and
         /// the read window's progress bar both take their total from it.
